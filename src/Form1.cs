@@ -599,7 +599,7 @@ namespace Firmware_Update_Tool
         {
             Progress_LB.Text = globalRespStr;
             Progress_PB.Value = PBarValue;
-            Disable_Verify = VERIFY_CKB.Checked;
+            Disable_Verify = !VERIFY_CKB.Checked;
             if (errcnt > 0)
             {
                 // While retries are under way the field shows the address being tried, so the next
@@ -969,9 +969,9 @@ namespace Firmware_Update_Tool
                             hex_end = DateTime.Now;
                             TimeSpan hextsTS = hex_end - hex_start;
                             int hextsTSint = (int)hextsTS.TotalMilliseconds;
-                            // Disable_Verify mirrors VERIFY_CKB.Checked and is copied on each
-                            // timer tick. When it is true, the sequence ends here with step 4 and
-                            // no verify run.
+                            // Disable_Verify is the opposite of VERIFY_CKB.Checked and is copied
+                            // on each timer tick. When it is true ("Verify" unchecked), the
+                            // sequence ends here with step 4 and no verify run.
                             if (Disable_Verify)
                             {
                                 if (hextsTSint < HEXTIMEOUT)

@@ -753,9 +753,9 @@ namespace Firmware_Update_Tool
                 BANK_SEL = 0;
                 hexfile.baseblock = 2;
                 hexfile.base_flash_addr = 0x1A004000;
-                hexfile.block2_7Totalsize = 0x10000;
-                // For bank 0, the first 0x10000 bytes take 6 blocks starting at block 2; each
-                // further 64 KB adds one block. Example: 70000 bytes → (70000 − 65536) = 4464,
+                hexfile.block2_7Totalsize = 0xC000;
+                // For bank 0, the first 0xC000 bytes take 6 blocks starting at block 2; each
+                // further 64 KB adds one block. Example: 70000 bytes → (70000 − 49152) = 20848,
                 // which rounds up to 1, so blocks = 7.
                 if (((hexfile.datasize - hexfile.block2_7Totalsize) % hexfile.block8_Fsize) > 0)
                 {
@@ -771,8 +771,8 @@ namespace Firmware_Update_Tool
                 BANK_SEL = 1;
                 hexfile.baseblock = 0;
                 hexfile.base_flash_addr = 0x1B000000;
-                hexfile.block2_7Totalsize = 0xC000;
-                // For bank 1, the first 0xC000 bytes take 8 blocks starting at block 0; each
+                hexfile.block2_7Totalsize = 0x10000;
+                // For bank 1, the first 0x10000 bytes take 8 blocks starting at block 0; each
                 // further 64 KB adds one block.
                 if (((hexfile.datasize - hexfile.block2_7Totalsize) % hexfile.block8_Fsize) > 0)
                 {
