@@ -1,21 +1,11 @@
 #!/usr/bin/env python3
 # Stand-in for Windows' cmd.exe: "cmd.exe /c FILE" runs a .bat, or the target named in a .lnk,
 # line by line: cls, @echo on, plain commands (arp, netsh, ... from PATH), "CMD | find "TEXT""
-# and "if errorlevel N echo.TEXT > PATH". Windows paths are found as Windows would find them here:
-# the literal name in the working folder, else the file of that name under the folder, case ignored.
+# and "if errorlevel N echo.TEXT > PATH". Windows paths are found as winpath.py describes.
 import os, shlex, subprocess, sys
 
-
-def winpath(name):
-    if os.path.exists(name) or '\\' not in name:
-        return name
-    folder, base = name.rsplit('\\', 1)
-    for d in os.listdir('.'):
-        if d.lower() == folder.lower() and os.path.isdir(d):
-            for f in os.listdir(d):
-                if f.lower() == base.lower():
-                    return os.path.join(d, f)
-    return name
+sys.path.insert(0, os.path.dirname(os.path.realpath(__file__)))
+from winpath import winpath
 
 
 def run(command):

@@ -10,6 +10,7 @@ import os, re, socket, sys, time
 
 sys.path.insert(0, os.path.dirname(os.path.realpath(__file__)))
 import board
+from winpath import winpath
 
 PORT, RAM = 41825, 268436224
 ARGS = re.compile(r'ETHERNET\(([\d.]+), *([0-9a-fA-F-]{17}), *(\d+)\) +DEVICE\((\w+), *0, *0\) +(.*)$')
@@ -96,7 +97,7 @@ def main():
     try:
         image = {}
         if path:
-            with open(path.strip()) as f:
+            with open(winpath(path.strip())) as f:
                 image = board.read_hex(f)
         link = Link(args.group(1), int(args.group(3)))
         link.ask('?', 'Synchronized')

@@ -6,7 +6,7 @@
 # non-loopback IPv4 interfaces), interfaces.txt ("name address" lines, read by arp and netsh),
 # path/ (arp, netsh, netsh.exe, cmd.exe for PATH), the programs the code starts by Windows path
 # at both names (literal "C:\fwtemp\x" and "C:/fwtemp/x"), and Data.bin packed with the window's
-# own password from its payload files.
+# own password from its payload files, which also stand where Pack_BTN_Click looks for them.
 import fcntl, os, shutil, socket, stat, struct, subprocess, sys
 
 STUBS = os.path.dirname(os.path.abspath(__file__))
@@ -97,6 +97,12 @@ def main():
                 f.write('C:\\fwtemp\\ip.bat\r\n')
         else:
             open(dest, 'w').close()
+        # Pack_BTN_Click looks for it at Application.StartupPath + "\\" + name: under Mono the
+        # file of that literal name beside the run folder, where the exe is started from.
+        beside = run + '\\' + name
+        if os.path.lexists(beside):
+            os.remove(beside)
+        os.symlink(os.path.join(os.path.basename(run), name), beside)
     if os.path.exists(os.path.join(run, 'Data.bin')):
         os.remove(os.path.join(run, 'Data.bin'))
     subprocess.run(['zip', '-q', '-P', PASSWORDS[window], 'Data.bin'] + payload, cwd=run, check=True)

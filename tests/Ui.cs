@@ -17,7 +17,7 @@ namespace Firmware_Update_Tool.Tests
     /// </summary>
     public sealed class Ui : IDisposable
     {
-        public static readonly string Stubs = Path.GetFullPath(Path.Combine("..", "..", "stubs"));
+        public static readonly string Stubs = Environment.GetEnvironmentVariable("FW_STUBS");
         public readonly Form Form;
         public readonly List<string> Messages = new List<string>();
         public readonly Queue<string> Files = new Queue<string>();

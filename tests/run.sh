@@ -1,10 +1,12 @@
 #!/usr/bin/env bash
 # Builds the program and its tests, lays out the test run folder run/test from stubs/ and runs
-# every test under Xvfb in it. Closes with the line "N passed, N failed, N skipped".
+# every test under Xvfb in it (/tmp/fwtool/test). Closes with the line "N passed, N failed, N skipped".
 set -e
 cd "$(dirname "$0")/.."
 dotnet build tests/Tests.csproj -nologo -v q -clp:ErrorsOnly
-run=run/test
+# Outside the clone: Browse looks for "ed" and "ry" in the whole path of the chosen file.
+run=/tmp/fwtool/test
+export FW_STUBS="$PWD/stubs"
 rm -rf "$run"
 mkdir -p "$run"
 cp "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/* "$run"/

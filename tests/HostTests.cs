@@ -1,0 +1,88 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Firmware_Update_Tool.Tests
+{
+    /// <summary>The Windows host's part: Data.bin, the ARP pinning and the network card restart.</summary>
+    public class HostTests
+    {
+        [Theory]
+        [InlineData("Form1", "FlashMagicARMCortexEthernet.dll")]
+        [InlineData("Form2", "msvcr100.dll")]
+        public void Pack_makes_a_DataBin_that_unpacks_again_and_needs_every_payload_file(string window, string payload)
+        {
+            using (var ui = new Ui(window))
+            {
+                File.Delete("Data.bin");
+                File.WriteAllText("irazl.exe", "packed by " + window);
+                ui.Click("Pack_BTN_Click");
+                ui.Click("UnPack_BTN_Click");
+                Assert.Equal("packed by " + window, File.ReadAllText(@"c:\fwtemp/irazl.exe"));
+                Assert.Empty(ui.Messages);
+
+                File.Delete(System.Windows.Forms.Application.StartupPath + "\\" + payload);
+                ui.Click("Pack_BTN_Click");
+                Assert.Equal(new[] { "File doesn't exist!!" }, ui.Messages);
+            }
+        }
+
+        [Theory]
+        [InlineData("Form1")]
+        [InlineData("Form2")]
+        public void UnPack_extracts_every_entry_and_reports_a_missing_or_broken_DataBin(string window)
+        {
+            using (var ui = new Ui(window))
+            {
+                ui.Click("UnPack_BTN_Click");
+                string[] names = Directory.GetFiles(@"c:\fwtemp").Select(Path.GetFileName).OrderBy(n => n, StringComparer.Ordinal).ToArray();
+                Assert.Equal(window == "Form1" ? new[] { "FM.EXE", "FlashMagicARMCortexEthernet.dll", "irazl.exe" }
+                    : new[] { "ip.bat-shortcut.lnk", "irazl.exe", "msvcp100.dll", "msvcr100.dll" }, names);
+                Assert.Empty(ui.Messages);
+
+                File.WriteAllText("Data.bin", "not a zip");
+                ui.Click("UnPack_BTN_Click");
+                File.Delete("Data.bin");
+                ui.Click("UnPack_BTN_Click");
+                Assert.Equal(new[] { "Ionic.Zip Error!!", "Ionic.Zip Error!!" }, ui.Messages);
+            }
+        }
+
+        [Theory]
+        [InlineData("Form1")]
+        [InlineData("Form2")]
+        public void Refused_ARP_entries_move_the_address_on_and_give_up_after_20_tries(string window)
+        {
+            using (var ui = new Ui(window))
+            {
+                File.WriteAllText("interfaces.txt", "");
+                Hex.Write("image.hex", 0x1A004000, Hex.Image(100, 1));
+                Ui.Run("python3", Path.Combine(Ui.Stubs, "irazl.py") + " 1 image.hex");
+                ui.Browse("Browser_BTN_Click", "image.fw");
+                ui["IP1_TB"].Text = "127";
+                ui["IP2_TB"].Text = "0";
+                ui["IP3_TB"].Text = "0";
+                ui.Click("Update_BTN_Click");
+                Assert.True(ui.WaitIdle(20000));
+                Assert.Equal("Add to ARP table Error !!", ui.Messages[0]);
+                Assert.Equal("2", ui["IP4_TB"].Text);
+                Assert.Equal("", File.ReadAllText("arp.txt"));
+            }
+        }
+
+        [Theory]
+        [InlineData("Form1")]
+        [InlineData("Form2")]
+        public void Restarting_the_card_through_netsh_fails_for_an_unknown_connection(string window)
+        {
+            using (var ui = new Ui(window))
+            {
+                string card = File.ReadAllLines("interfaces.txt")[0].Split(' ')[0];
+                Assert.True((bool)ui.Call("ChangeNetworkConnectionStatus", false, card));
+                Assert.True((bool)ui.Call("ChangeNetworkConnectionStatus", true, card));
+                Assert.False((bool)ui.Call("ChangeNetworkConnectionStatus", false, "no such card"));
+            }
+        }
+    }
+}
