@@ -679,14 +679,21 @@ namespace Firmware_Update_Tool
             Process[] p = Process.GetProcesses();
             foreach (Process p1 in p)
             {
-                if (
-                    (p1.ProcessName.IndexOf("FM.EXE",
-                    StringComparison.InvariantCultureIgnoreCase) != -1)
-                    )
+                try
                 {
-                    p1.WaitForExit(1000);
-                    p1.CloseMainWindow();
-                    p1.Kill();
+                    if (
+                        (p1.ProcessName.IndexOf("FM.EXE",
+                        StringComparison.InvariantCultureIgnoreCase) != -1)
+                        )
+                    {
+                        p1.WaitForExit(1000);
+                        p1.CloseMainWindow();
+                        p1.Kill();
+                    }
+                }
+                catch (InvalidOperationException)
+                {
+                    // The process ended while the list was walked, so it has no name to read.
                 }
             }
             if (Directory.Exists(map_file))

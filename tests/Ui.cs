@@ -54,10 +54,10 @@ namespace Firmware_Update_Tool.Tests
         }
 
         /// <summary>Starts the board stand-in on 127.0.0.1:41825, its flash kept in flash.hex.</summary>
-        public void StartBoard()
+        public void StartBoard(int port = 41825)
         {
             File.Delete("flash.hex");
-            board = Process.Start(new ProcessStartInfo("python3", Path.Combine(Stubs, "board.py") + " 127.0.0.1 41825 flash.hex") { UseShellExecute = false });
+            board = Process.Start(new ProcessStartInfo("python3", Path.Combine(Stubs, "board.py") + " 127.0.0.1 " + port + " flash.hex") { UseShellExecute = false });
             Pump(() => File.Exists("flash.hex"), 5000);
         }
 
@@ -115,6 +115,38 @@ namespace Firmware_Update_Tool.Tests
             return until();
         }
 
+        /// <summary>
+        /// Types 127 . 0 . 0 . 1, presses Update and pumps until the window is idle again; returns
+        /// the status texts in the order shown, and keeps the highest progress value in Progress.
+        /// </summary>
+        public List<string> Update(int ms)
+        {
+            Ip("127", "0", "0", "1");
+            var shown = new List<string>();
+            var bar = (ProgressBar)this["Progress_PB"];
+            Progress = 0;
+            Bars.Clear();
+            Click("Update_BTN_Click");
+            Pump(() =>
+            {
+                string text = this["Progress_LB"].Text;
+                if (text != "" && (shown.Count == 0 || shown[shown.Count - 1] != text)) shown.Add(text);
+                if (bar.Value > Progress) Progress = bar.Value;
+                if (bar.Value > 0 && (Bars.Count == 0 || Bars[Bars.Count - 1] != bar.Value)) Bars.Add(bar.Value);
+                return this["Update_BTN"].Enabled && Form.Cursor == Cursors.Default;
+            }, ms);
+            Pump(() => false, 300);
+            return shown;
+        }
+
+        public int Progress;
+        public readonly List<int> Bars = new List<int>();
+
+        void Ip(params string[] octets)
+        {
+            for (int i = 0; i < 4; i++) this["IP" + (i + 1) + "_TB"].Text = octets[i];
+        }
+
         /// <summary>Pumps until the window is idle again after an update.</summary>
         public bool WaitIdle(int ms)
         {
@@ -157,10 +189,16 @@ namespace Firmware_Update_Tool.Tests
 
         public void Dispose()
         {
-            Form.Close();
-            Pump(() => false, 100);
-            timer.Stop();
-            if (board != null && !board.HasExited) board.Kill();
+            try
+            {
+                Form.Close();
+                Pump(() => false, 100);
+            }
+            finally
+            {
+                timer.Stop();
+                if (board != null && !board.HasExited) board.Kill();
+            }
         }
     }
 }
