@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Firmware_Update_Tool.Tests
 {
-    /// <summary>The Windows host's part: Data.bin, the ARP pinning and the network card restart.</summary>
+    /// <summary>The Windows host's part: Data.bin, the ARP pinning, the network card restart and irazl.exe.</summary>
     public class HostTests
     {
         [Theory]
@@ -82,6 +82,23 @@ namespace Firmware_Update_Tool.Tests
                 Assert.True((bool)ui.Call("ChangeNetworkConnectionStatus", false, card));
                 Assert.True((bool)ui.Call("ChangeNetworkConnectionStatus", true, card));
                 Assert.False((bool)ui.Call("ChangeNetworkConnectionStatus", false, "no such card"));
+            }
+        }
+
+        [Theory]
+        [InlineData("Form1")]
+        [InlineData("Form2")]
+        public void Hex2fw_and_fw2hex_give_the_same_hex_back(string window)
+        {
+            using (var ui = new Ui(window))
+            {
+                Hex.Write("image.hex", 0x1A004000, Hex.Image(300, 5));
+                string hex = File.ReadAllText("image.hex");
+                ui.Browse("Compress_BTN_Click", "image.hex");
+                File.Delete("image.hex");
+                ui.Browse("UnCompress_BTN_Click", "image.fw");
+                Assert.Equal(hex, File.ReadAllText("image.hex"));
+                Assert.Equal(new[] { "Compress OK", "UnCompress OK" }, ui.Messages);
             }
         }
     }

@@ -116,20 +116,5 @@ namespace Firmware_Update_Tool.Tests
             {
             }
         }
-
-        [Fact]
-        public void Hex2fw_and_fw2hex_give_the_same_hex_back()
-        {
-            using (var ui = new Ui("Form1"))
-            {
-                Hex.Write("image.hex", 0, Hex.Image(300, 5));
-                string hex = File.ReadAllText("image.hex");
-                ui.Browse("Compress_BTN_Click", "image.hex");
-                File.Delete("image.hex");
-                ui.Browse("UnCompress_BTN_Click", "image.fw");
-                Assert.Equal(hex, File.ReadAllText("image.hex"));
-                Assert.Equal(new[] { "Compress OK", "UnCompress OK" }, ui.Messages);
-            }
-        }
     }
 }

@@ -74,21 +74,6 @@ namespace Firmware_Update_Tool.Tests
         }
 
         [Fact]
-        public void Hex2fw_and_fw2hex_give_the_same_hex_back()
-        {
-            using (var ui = new Ui("Form2"))
-            {
-                Hex.Write("image.hex", 0x1A004000, Hex.Image(300, 5));
-                string hex = File.ReadAllText("image.hex");
-                ui.Browse("Compress_BTN_Click", "image.hex");
-                File.Delete("image.hex");
-                ui.Browse("UnCompress_BTN_Click", "image.fw");
-                Assert.Equal(hex, File.ReadAllText("image.hex"));
-                Assert.Equal(new[] { "Compress OK", "UnCompress OK" }, ui.Messages);
-            }
-        }
-
-        [Fact]
         public void Analysis_lays_out_images_in_both_banks()
         {
             using (var ui = new Ui("Form2"))

@@ -9,7 +9,10 @@ namespace Firmware_Update_Tool.Tests
     /// <summary>Both windows: start, the interface list, the IP fields, Browse and closing.</summary>
     public class WindowTests
     {
-        static readonly string[] Card = File.ReadAllLines("interfaces.txt")[0].Split(' ');
+        static string[] Card
+        {
+            get { return File.ReadAllLines("interfaces.txt")[0].Split(' '); }
+        }
 
         [Theory]
         [InlineData("Form1", "FW_Update_Tool v2.20")]
