@@ -86,7 +86,6 @@ class Board:
         self.memfile = memfile
         self.flash = {base: bytearray(b'\xff' * SIZE) for base in set(BANKS.values())}
         self.ram = bytearray(RAM_SIZE)
-        self.unlocked = False
         self.pending = None  # (ram address, byte count, lines so far) while a W takes its data
 
     def region(self, addr, count):
@@ -112,8 +111,7 @@ class Board:
         except ValueError:
             return code(PARAM_ERROR)
         if name == 'U':
-            self.unlocked = nums == [23130]
-            return code(0 if self.unlocked else PARAM_ERROR)
+            return code(0 if nums == [23130] else PARAM_ERROR)
         if name in ('P', 'E'):
             if len(nums) not in (2, 3) or not 0 <= nums[0] <= nums[1] < len(SECTORS) or \
                     (len(nums) == 3 and nums[2] not in (0, 1)):
