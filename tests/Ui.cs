@@ -133,7 +133,7 @@ namespace Firmware_Update_Tool.Tests
                 if (text != "" && (shown.Count == 0 || shown[shown.Count - 1] != text)) shown.Add(text);
                 if (bar.Value > Progress) Progress = bar.Value;
                 if (bar.Value > 0 && (Bars.Count == 0 || Bars[Bars.Count - 1] != bar.Value)) Bars.Add(bar.Value);
-                return this["Update_BTN"].Enabled && Form.Cursor == Cursors.Default;
+                return Idle();
             }, ms);
             Pump(() => false, 300);
             return shown;
@@ -150,7 +150,17 @@ namespace Firmware_Update_Tool.Tests
         /// <summary>Pumps until the window is idle again after an update.</summary>
         public bool WaitIdle(int ms)
         {
-            return Pump(() => this["Update_BTN"].Enabled && Form.Cursor == Cursors.Default, ms);
+            return Pump(Idle, ms);
+        }
+
+        /// <summary>
+        /// The fields are enabled again and, in Form2, the worker's last step is over and its
+        /// result taken (Form1's worker loop never ends).
+        /// </summary>
+        bool Idle()
+        {
+            return this["Update_BTN"].Enabled && Form.Cursor == Cursors.Default
+                && (Form is Form1 || (!Get<System.ComponentModel.BackgroundWorker>("backgroundWorker1").IsBusy && Get<int>("UpdateResult") == 0));
         }
 
         void Answer(object sender, EventArgs e)
