@@ -30,15 +30,16 @@ def ipv4_interfaces():
     return found
 
 
-def program(run, winpath, target):
-    """Makes winpath (C:\\a\\b) start target: the literal name and the slash path both lead to it."""
+def program(run, winpath, target=None):
+    """Makes winpath (C:\\a\\b) start target, or a .bat run through cmd.py: the literal name and
+    the slash path both lead to it."""
     literal = os.path.join(run, winpath)
     slash = os.path.join(run, winpath.replace('\\', '/'))
     os.makedirs(os.path.dirname(slash), exist_ok=True)
     for p in (literal, slash):
         if os.path.lexists(p):
             os.remove(p)
-    if target.endswith('.bat'):
+    if winpath.endswith('.bat'):
         # The code writes the .bat itself at the literal name; running it hands it to cmd.exe.
         open(literal, 'w').close()
         os.chmod(literal, 0o755)
@@ -70,10 +71,10 @@ def main():
         os.symlink(os.path.join(STUBS, stub), os.path.join(path, name))
 
     program(run, 'C:\\fwtemp\\irazl.exe', os.path.join(STUBS, 'irazl.py'))
-    program(run, 'C:\\fwtemp\\delarp.bat', '.bat')
+    program(run, 'C:\\fwtemp\\delarp.bat')
     if window == 'Form1':
         program(run, 'C:\\fwtemp\\FM.exe', os.path.join(STUBS, 'fm.py'))
-        program(run, 'C:\\fwtemp\\ip.bat', '.bat')
+        program(run, 'C:\\fwtemp\\ip.bat')
     else:
         program(run, 'C:\\Windows\\System32\\cmd.exe', os.path.join(STUBS, 'cmd.py'))
     # Form2's HEX mode copies to Path.Combine(@"C:\fwtemp", "firmware.hex"), a file inside the
