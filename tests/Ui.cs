@@ -127,15 +127,16 @@ namespace Firmware_Update_Tool.Tests
             Progress = 0;
             Bars.Clear();
             Click("Update_BTN_Click");
-            Pump(() =>
+            Action record = () =>
             {
                 string text = this["Progress_LB"].Text;
                 if (text != "" && (shown.Count == 0 || shown[shown.Count - 1] != text)) shown.Add(text);
                 if (bar.Value > Progress) Progress = bar.Value;
                 if (bar.Value > 0 && (Bars.Count == 0 || Bars[Bars.Count - 1] != bar.Value)) Bars.Add(bar.Value);
-                return Idle();
-            }, ms);
-            Pump(() => false, 300);
+            };
+            Pump(() => { record(); return Idle(); }, ms);
+            // Form1's timer can take the worker's end before it shows the last status; its next tick shows it.
+            Pump(() => { record(); return false; }, 300);
             return shown;
         }
 
