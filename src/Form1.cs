@@ -32,6 +32,7 @@ namespace Firmware_Update_Tool
         string Dev_M3 = "LPC1778ETH";
         string DeviceName = "";
         bool Disable_Verify = false;
+        bool UnPackOK = false;
         int HEXTIMEOUT = 5000;
         DateTime time_start = DateTime.Now;
         DateTime time_end = DateTime.Now;
@@ -48,6 +49,7 @@ namespace Firmware_Update_Tool
             GetEthInterface();
             AutoDropDownWidthComboBox();
             FilePath_TB.Text = Application.StartupPath + "\\firmware.fw";
+            UpdateFileName = FilePath_TB.Text;
             DeviceName = Dev_M3;
             // Both values are read only once, here. These boxes share the IP4 handlers, so edits
             // are held to 0–255.
@@ -73,7 +75,7 @@ namespace Firmware_Update_Tool
             ConnectionName = "";
             NetworkInterface[] adapters = NetworkInterface.GetAllNetworkInterfaces();
             EthCard = new IPAddressInfo[32];
-            for (int i = 0; i < adapters.Length; i++)
+            for (int i = 0; i < EthCard.Length; i++)
             {
                 EthCard[i].ipaddr = new byte[4];
                 Array.Clear(EthCard[i].ipaddr, 0, 4);
@@ -133,8 +135,8 @@ namespace Firmware_Update_Tool
 
         /// <summary>
         /// Widens the drop-down to fit the widest item text. It selects each item in turn to
-        /// measure it, which fires SelectedIndexChanged every time, and ends on item 0. The list
-        /// needs at least one item, because setting index 0 on an empty list throws.
+        /// measure it, which fires SelectedIndexChanged every time, and ends on item 0. An empty
+        /// list is left without a selection, because setting index 0 on it throws.
         /// </summary>
         private void AutoDropDownWidthComboBox()
         {
@@ -150,7 +152,8 @@ namespace Firmware_Update_Tool
             EthInterface_CB.DropDownWidth = EthInterface_CB.Width;
             if (EthInterface_CB.DropDownWidth < intMaxLength)
                 EthInterface_CB.DropDownWidth = intMaxLength;
-            EthInterface_CB.SelectedIndex = 0;
+            if (EthInterface_CB.Items.Count > 0)
+                EthInterface_CB.SelectedIndex = 0;
         }
 
         /// <summary>
@@ -364,7 +367,7 @@ namespace Firmware_Update_Tool
                 // Unpacks first so irazl.exe is in C:\fwtemp. InitialHandle deletes the folder
                 // afterwards.
                 UnPack_BTN_Click(null, null);
-                Call_Izari(1, openFileDialog1.FileName);
+                if (UnPackOK) Call_Izari(1, openFileDialog1.FileName);
                 InitialHandle();
             }
         }
@@ -378,7 +381,7 @@ namespace Firmware_Update_Tool
             if (result == DialogResult.OK && File.Exists(openFileDialog1.FileName))
             {
                 UnPack_BTN_Click(null, null);
-                Call_Izari(3, openFileDialog1.FileName);
+                if (UnPackOK) Call_Izari(3, openFileDialog1.FileName);
                 InitialHandle();
             }
         }
@@ -397,6 +400,7 @@ namespace Firmware_Update_Tool
                 {
                     MessageBox.Show("File doesn't exist!!", "Firmware Path", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
+                return;
             }
             string zipName = "Data.bin";
             using (ZipFile zip = new ZipFile())
@@ -413,8 +417,8 @@ namespace Firmware_Update_Tool
 
         /// <summary>
         /// Extracts every entry of Data.bin, read from the current working directory, into
-        /// c:\fwtemp and overwrites existing files. Any failure only shows a message, and callers
-        /// carry on.
+        /// c:\fwtemp and overwrites existing files. A failure shows a message and clears UnPackOK,
+        /// which callers check before they run the tools.
         /// </summary>
         private void UnPack_BTN_Click(object sender, EventArgs e)
         {
@@ -430,9 +434,11 @@ namespace Firmware_Update_Tool
                         e1.Extract(filepath, ExtractExistingFileAction.OverwriteSilently);
                     }
                 }
+                UnPackOK = true;
             }
             catch (System.Exception)
             {
+                UnPackOK = false;
                 MessageBox.Show("Ionic.Zip Error!!", "Error Messages", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
@@ -485,6 +491,7 @@ namespace Firmware_Update_Tool
                             {
                                 MessageBox.Show("NIC Error 1 !!", "Firmware Update", MessageBoxButtons.OK, MessageBoxIcon.Error);
                             }
+                            return;
                         }
                     }
                     else
@@ -498,6 +505,7 @@ namespace Firmware_Update_Tool
                         {
                             MessageBox.Show("NIC Error 2 !!", "Firmware Update", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
+                        return;
                     }
                     // Gives the interface time to come back before the ARP entry is set. This
                     // blocks the UI for 5 s.
@@ -505,7 +513,8 @@ namespace Firmware_Update_Tool
                 }
             }
             // Makes up to maxerrcnt attempts. Each failure clears the ARP cache and tries the next
-            // last octet.
+            // last octet. As timer1_Tick does during retries, the field shows the address tried, so
+            // the next +1 starts from it.
             while (errcnt < maxerrcnt)
             {
                 validIPaddr = Add_IP_ToARPTable(1);
@@ -514,6 +523,7 @@ namespace Firmware_Update_Tool
                 g_ip4 = (byte)(Convert.ToByte(IP4_TB.Text) + 1);
                 if (g_ip4 == g_EthCardip4) g_ip4++;
                 destip = IP1_TB.Text + "." + IP2_TB.Text + "." + IP3_TB.Text + "." + g_ip4.ToString();
+                IP4_TB.Text = g_ip4.ToString();
                 errcnt++;
             }
             if(errcnt >= maxerrcnt)
@@ -535,6 +545,11 @@ namespace Firmware_Update_Tool
 
             // This must come before Call_Izari, which runs irazl.exe from C:\fwtemp.
             UnPack_BTN_Click(null, null);
+            if (!UnPackOK)
+            {
+                ErrorHandle();
+                return;
+            }
             if (HEX_CKB.Checked)
             {
                 // In HEX mode the chosen file is copied as is to the name StartUpdateFW expects.
@@ -668,7 +683,7 @@ namespace Firmware_Update_Tool
         }
 
         /// <summary>
-        /// Best-effort cleanup: ends any process whose name contains "FM.EXE", then removes
+        /// Best-effort cleanup: ends any process named FM (FM.exe), then removes
         /// C:\fwtemp. If the folder delete fails, only the listed files are removed, so other files
         /// may remain.
         /// </summary>
@@ -682,8 +697,8 @@ namespace Firmware_Update_Tool
                 try
                 {
                     if (
-                        (p1.ProcessName.IndexOf("FM.EXE",
-                        StringComparison.InvariantCultureIgnoreCase) != -1)
+                        p1.ProcessName.Equals("FM",
+                        StringComparison.InvariantCultureIgnoreCase)
                         )
                     {
                         p1.WaitForExit(1000);
@@ -1108,8 +1123,10 @@ namespace Firmware_Update_Tool
                 }
                 catch (System.Exception)
                 {
-                    // Any exception while matching leaves the loop without changing UpdateStep or
-                    // Threadrun.
+                    // Any exception while matching ends the run with UpdateStep -1, which
+                    // timer1_Tick picks up.
+                    UpdateStep = -1;
+                    Threadrun = false;
                     break;
                 }
             }

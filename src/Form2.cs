@@ -52,12 +52,15 @@ namespace Firmware_Update_Tool
 
         private String LastBrowserPath = "";
 
+        private bool UnPackOK = false;
+
         public Form2()
         {
             InitializeComponent();
             GetEthInterface();
             AutoDropDownWidthComboBox();
             FilePath_TB.Text = Application.StartupPath + "\\firmware.fw";
+            UpdateFileName = FilePath_TB.Text;
             // Read once here, so later edits to UDPTXDELAY_TB have no effect. This is the pause in
             // milliseconds between UDP commands.
             UDPTxDelay = Convert.ToInt16(UDPTXDELAY_TB.Text);
@@ -89,7 +92,7 @@ namespace Firmware_Update_Tool
             NetworkInterface[] interfaces = NetworkInterface.GetAllNetworkInterfaces();
             // Holds at most 32 entries.
             EthCard = new IPAddressInfo[32];
-            for (int i = 0; i < interfaces.Length; i++)
+            for (int i = 0; i < EthCard.Length; i++)
             {
                 EthCard[i].ipaddr = new byte[4];
                 Array.Clear(EthCard[i].ipaddr, 0, 4);
@@ -155,7 +158,8 @@ namespace Firmware_Update_Tool
 
         /// <summary>
         /// Selects each item in turn to measure its text, firing SelectedIndexChanged each time,
-        /// then returns to item 0. The drop-down is never made narrower than the combo itself.
+        /// then returns to item 0, if there is one. The drop-down is never made narrower than the
+        /// combo itself.
         /// </summary>
         private void AutoDropDownWidthComboBox()
         {
@@ -175,7 +179,10 @@ namespace Firmware_Update_Tool
             {
                 EthInterface_CB.DropDownWidth = MaxLen;
             }
-            EthInterface_CB.SelectedIndex = 0;
+            if (EthInterface_CB.Items.Count > 0)
+            {
+                EthInterface_CB.SelectedIndex = 0;
+            }
         }
 
         /// <summary>
@@ -344,7 +351,7 @@ namespace Firmware_Update_Tool
                     {
                         UpdateFileName = openFileDialog1.FileName;
                         FilePath_TB.Text = openFileDialog1.FileName;
-                        LastBrowserPath = Path.GetFullPath(openFileDialog1.FileName);
+                        LastBrowserPath = Path.GetDirectoryName(openFileDialog1.FileName);
                     }
                     else
                     {
@@ -364,7 +371,7 @@ namespace Firmware_Update_Tool
                     {
                         UpdateFileName = openFileDialog1.FileName;
                         FilePath_TB.Text = openFileDialog1.FileName;
-                        LastBrowserPath = Path.GetFullPath(openFileDialog1.FileName);
+                        LastBrowserPath = Path.GetDirectoryName(openFileDialog1.FileName);
                     }
                     else
                     {
@@ -394,7 +401,10 @@ namespace Firmware_Update_Tool
                     // irazl.exe lives in C:\fwtemp, so it is extracted first. InitialHandle then
                     // deletes the folder again.
                     UnPack_BTN_Click(null, null);
-                    Call_Izari(1, openFileDialog1.FileName);
+                    if (UnPackOK)
+                    {
+                        Call_Izari(1, openFileDialog1.FileName);
+                    }
                     InitialHandle();
                 }
             }
@@ -411,7 +421,10 @@ namespace Firmware_Update_Tool
                 if (File.Exists(openFileDialog1.FileName))
                 {
                     UnPack_BTN_Click(null, null);
-                    Call_Izari(3, openFileDialog1.FileName);
+                    if (UnPackOK)
+                    {
+                        Call_Izari(3, openFileDialog1.FileName);
+                    }
                     InitialHandle();
                 }
             }
@@ -434,7 +447,7 @@ namespace Firmware_Update_Tool
                     {
                         MessageBox.Show("File doesn't exist!!", "Firmware Path", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
-                    break;
+                    return;
                 }
             }
 
@@ -454,7 +467,7 @@ namespace Firmware_Update_Tool
 
         /// <summary>
         /// Extracts Data.bin from the current directory into C:\fwtemp, overwriting existing files.
-        /// Errors are shown but not returned to the caller.
+        /// Errors are shown and clear UnPackOK, which callers check before they run the tools.
         /// </summary>
         private void UnPack_BTN_Click(object sender, EventArgs e)
         {
@@ -470,9 +483,11 @@ namespace Firmware_Update_Tool
                         e1.Extract(DstFileFolder, Ionic.Zip.ExtractExistingFileAction.OverwriteSilently);
                     }
                 }
+                UnPackOK = true;
             }
             catch (Exception ee)
             {
+                UnPackOK = false;
                 MessageBox.Show("Ionic.Zip Error!!", "Error Messages", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             //解完壓
@@ -522,6 +537,11 @@ namespace Firmware_Update_Tool
             // The helper tools must be extracted before Call_Izari and Add_IP_ToARPTable, since
             // both run files from C:\fwtemp.
             UnPack_BTN_Click(null, null);
+            if (!UnPackOK)
+            {
+                InitialHandle();
+                return;
+            }
 
             // Analysis_firmwareHex reads C:\fwtemp\firmware.hex, so both branches must leave the
             // image there.
@@ -557,18 +577,25 @@ namespace Firmware_Update_Tool
             //add to ARP table
             if (ReInitETH_CKB.Checked)
             {
-                RestartNICard();
+                if (!RestartNICard())
+                {
+                    return;
+                }
             }
-            Set_ARP_Table();
+            if (!Set_ARP_Table())
+            {
+                return;
+            }
             StartUpdate();
         }
 
         /// <summary>
         /// Tries up to maxerrcnt times to pin destip in the ARP table. After each failure the table
-        /// is cleared and destip is pointed at IP4_TB + 1, skipping the adapter's own last octet.
-        /// Byte arithmetic wraps 255 to 0.
+        /// is cleared and destip is pointed at IP4_TB + 1, skipping the adapter's own last octet,
+        /// and IP4_TB shows it, so the next try moves on again. Byte arithmetic wraps 255 to 0.
+        /// Returns false when every try failed; the form is then reset.
         /// </summary>
-        private void Set_ARP_Table()
+        private bool Set_ARP_Table()
         {
             bool CallOK = true;
             //add to ARP table
@@ -588,6 +615,7 @@ namespace Firmware_Update_Tool
                         g_ip4 = (byte)(g_ip4 + 1);
                     }
                     destip = IP1_TB.Text + "." + IP2_TB.Text + "." + IP3_TB.Text + "." + g_ip4.ToString();
+                    IP4_TB.Text = g_ip4.ToString();
                     // errcnt is only reset by InitialHandle, which Update_BTN_Click calls at the
                     // start of every run.
                     errcnt = (byte)(errcnt + 1);
@@ -609,14 +637,17 @@ namespace Firmware_Update_Tool
                 RealIP4 = Convert.ToByte(IP4_TB.Text);
                 ++RealIP4;
                 IP4_TB.Text = RealIP4.ToString();
+                return false;
             }
+            return true;
         }
 
         /// <summary>
         /// Only on versions where GetOS returns 1: the adapter is disabled and re-enabled through
-        /// netsh. The 5 s sleep runs whether or not that worked, and it blocks the UI thread.
+        /// netsh. If that fails, the form is reset and false is returned; otherwise a 5 s sleep
+        /// follows, which blocks the UI thread.
         /// </summary>
-        private void RestartNICard()
+        private bool RestartNICard()
         {
             if (GetOS() == 1)//vista
             {
@@ -637,6 +668,7 @@ namespace Firmware_Update_Tool
                         {
                             MessageBox.Show("NIC Error 1 !!", "Firmware Update", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
+                        return false;
                     }
                 }
                 else
@@ -650,10 +682,12 @@ namespace Firmware_Update_Tool
                     {
                         MessageBox.Show("NIC Error 2 !!", "Firmware Update", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
+                    return false;
                 }
                 //delay 5000
                 Thread.Sleep(5000);
             }
+            return true;
         }
 
         /// <summary>
@@ -1676,7 +1710,7 @@ namespace Firmware_Update_Tool
                             }
                             if (!JobRet)
                             {
-                                break;
+                                return;
                             }
                             Thread.Sleep(UDPTxDelay);
                         }
@@ -1718,7 +1752,7 @@ namespace Firmware_Update_Tool
                             }
                             if (!JobRet)
                             {
-                                break;
+                                return;
                             }
                             Thread.Sleep(UDPTxDelay);
                         }
@@ -1799,7 +1833,8 @@ namespace Firmware_Update_Tool
                                 JobRet = Recv_Command(ref tmpindatabuf, ref outputlength, 1000);
                                 if (!JobRet||(outputlength != 27))
                                 {
-                                    break;
+                                    JobRet = false;
+                                    return;
                                 }
                                 Array.Copy(tmpindatabuf, 0, indatabuf, index * 63, outputlength);
                             }
@@ -1808,7 +1843,8 @@ namespace Firmware_Update_Tool
                                 JobRet = Recv_Command(ref tmpindatabuf, ref outputlength, 1000);
                                 if (!JobRet||(outputlength != 63))
                                 {
-                                    break;
+                                    JobRet = false;
+                                    return;
                                 }
                                 Array.Copy(tmpindatabuf, 0, indatabuf, index * 63, outputlength);
                             }
@@ -1848,7 +1884,11 @@ namespace Firmware_Update_Tool
         {
             // Runs on the UI thread after DoWork ends, so it can set Job_Step and start the worker
             // again. Any failure sets UpdateResult to -1, which timer1_Tick then uses to reset the
-            // form.
+            // form. A step that threw has failed, whatever JobRet held before.
+            if (e.Error != null)
+            {
+                JobRet = false;
+            }
             switch (Job_Step)
             {
                 case (byte)UpdateSteps.Handshake:

@@ -23,8 +23,10 @@ namespace Firmware_Update_Tool.Tests
                 Assert.Empty(ui.Messages);
 
                 File.Delete(System.Windows.Forms.Application.StartupPath + "\\" + payload);
+                File.Delete("Data.bin");
                 ui.Click("Pack_BTN_Click");
                 Assert.Equal(new[] { "File doesn't exist!!" }, ui.Messages);
+                Assert.False(File.Exists("Data.bin"));
             }
         }
 
@@ -46,6 +48,16 @@ namespace Firmware_Update_Tool.Tests
                 File.Delete("Data.bin");
                 ui.Click("UnPack_BTN_Click");
                 Assert.Equal(new[] { "Ionic.Zip Error!!", "Ionic.Zip Error!!" }, ui.Messages);
+
+                // Without Data.bin irazl.exe is never extracted, and nothing may run it.
+                File.Delete(@"C:\fwtemp\irazl.exe");
+                Hex.Write("image.hex", 0x1A004000, Hex.Image(100, 1));
+                ui.Browse("Compress_BTN_Click", "image.hex");
+                Ui.Run("python3", Path.Combine(Ui.Stubs, "irazl.py") + " 1 image.hex");
+                ui.Browse("Browser_BTN_Click", "image.fw");
+                ui.Update(20000);
+                Assert.Equal(Enumerable.Repeat("Ionic.Zip Error!!", 4), ui.Messages);
+                Assert.True(ui["Update_BTN"].Enabled);
             }
         }
 
@@ -63,10 +75,12 @@ namespace Firmware_Update_Tool.Tests
                 ui["IP1_TB"].Text = "127";
                 ui["IP2_TB"].Text = "0";
                 ui["IP3_TB"].Text = "0";
+                ui.Set("g_EthCardip4", (byte)200);
                 ui.Click("Update_BTN_Click");
                 Assert.True(ui.WaitIdle(20000));
-                Assert.Equal("Add to ARP table Error !!", ui.Messages[0]);
-                Assert.Equal("2", ui["IP4_TB"].Text);
+                Assert.Equal(new[] { "Add to ARP table Error !!" }, ui.Messages);
+                // Tried .1 to .21, and the field moves one on from the last.
+                Assert.Equal("22", ui["IP4_TB"].Text);
                 Assert.Equal("", File.ReadAllText("arp.txt"));
             }
         }

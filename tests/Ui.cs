@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -24,6 +27,7 @@ namespace Firmware_Update_Tool.Tests
         readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
         readonly Dictionary<Form, int> seen = new Dictionary<Form, int>();
         Process board;
+        readonly List<IDisposable> relay = new List<IDisposable>();
 
         public Ui(string window)
         {
@@ -59,6 +63,38 @@ namespace Firmware_Update_Tool.Tests
             File.Delete("flash.hex");
             board = Process.Start(new ProcessStartInfo("python3", Path.Combine(Stubs, "board.py") + " 127.0.0.1 " + port + " flash.hex") { UseShellExecute = false });
             Pump(() => File.Exists("flash.hex"), 5000);
+        }
+
+        /// <summary>
+        /// Starts the board stand-in on 41826 behind a relay on 127.0.0.1:41825 that passes every
+        /// datagram on; each reply of the board goes through change, with the last text the program sent.
+        /// </summary>
+        public void StartRelayedBoard(Func<string, byte[], byte[]> change)
+        {
+            StartBoard(41826);
+            var front = new UdpClient(new IPEndPoint(IPAddress.Loopback, 41825));
+            var back = new UdpClient();
+            back.Connect(IPAddress.Loopback, 41826);
+            relay.Add(front);
+            relay.Add(back);
+            IPEndPoint program = null;
+            string sent = "";
+            Forward(() => { var at = new IPEndPoint(IPAddress.Any, 0); byte[] d = front.Receive(ref at); program = at; sent = Encoding.ASCII.GetString(d); back.Send(d, d.Length); });
+            Forward(() => { var at = new IPEndPoint(IPAddress.Any, 0); byte[] d = back.Receive(ref at); d = change(sent, d); front.Send(d, d.Length, program); });
+        }
+
+        static void Forward(Action step)
+        {
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true) step();
+                }
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true }.Start();
         }
 
         public T Get<T>(string name)
@@ -208,6 +244,7 @@ namespace Firmware_Update_Tool.Tests
             finally
             {
                 timer.Stop();
+                foreach (IDisposable r in relay) r.Dispose();
                 if (board != null && !board.HasExited) board.Kill();
             }
         }

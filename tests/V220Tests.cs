@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -64,13 +61,15 @@ namespace Firmware_Update_Tool.Tests
         {
             using (var ui = new Ui("Form1"))
             {
-                ui.Update(5000);
-                Assert.Equal(new[] { "File doesn't exist!!" }, ui.Messages);
+                // The firmware at the path the window shows at start, without Browse.
                 Fw("image", Hex.Image(100, 3));
-                ui.Browse("Browser_BTN_Click", "image.fw");
+                File.Copy("image.fw", Application.StartupPath + "\\firmware.fw", true);
                 var shown = ui.Update(120000);
                 Assert.Equal("Update Failed", shown.Last());
                 Assert.Equal("Update Failed", ui["Progress_LB"].Text);
+                File.Delete(Application.StartupPath + "\\firmware.fw");
+                ui.Update(5000);
+                Assert.Equal(new[] { "File doesn't exist!!" }, ui.Messages);
                 Assert.True(ui["Update_BTN"].Enabled);
             }
         }
@@ -79,16 +78,10 @@ namespace Firmware_Update_Tool.Tests
         public void Erase_failed_erases_again_at_the_same_address_without_counting_a_retry()
         {
             using (var ui = new Ui("Form1"))
-            using (var front = new UdpClient(new IPEndPoint(IPAddress.Loopback, 41825)))
-            using (var back = new UdpClient())
             {
-                // Stands between FM.exe and the board: refuses the first erase, passes all else on.
-                ui.StartBoard(41826);
-                back.Connect(IPAddress.Loopback, 41826);
-                IPEndPoint fm = null;
+                // The relay turns the board's answer to the first erase into an error code.
                 int erases = 0;
-                new Thread(() => Relay(() => { var at = new IPEndPoint(IPAddress.Any, 0); byte[] d = front.Receive(ref at); fm = at; if (Text(d).StartsWith("E ") && erases++ == 0) { front.Send(new byte[] { (byte)'7', 13, 10 }, 3, fm); return; } back.Send(d, d.Length); })) { IsBackground = true }.Start();
-                new Thread(() => Relay(() => { var at = new IPEndPoint(IPAddress.Any, 0); byte[] d = back.Receive(ref at); front.Send(d, d.Length, fm); })) { IsBackground = true }.Start();
+                ui.StartRelayedBoard((sent, d) => sent.StartsWith("E ") && erases++ == 0 ? new byte[] { (byte)'7', 13, 10 } : d);
                 byte[] data = Hex.Image(Size, 4);
                 Fw("image", data);
                 ui.Browse("Browser_BTN_Click", "image.fw");
@@ -98,22 +91,6 @@ namespace Firmware_Update_Tool.Tests
                 Assert.Equal("0", ui["errcnt_LB"].Text);
                 Assert.Equal("1", ui["IP4_TB"].Text);
                 Assert.True(Hex.Holds(0, data));
-            }
-        }
-
-        static string Text(byte[] d)
-        {
-            return System.Text.Encoding.ASCII.GetString(d);
-        }
-
-        static void Relay(Action step)
-        {
-            try
-            {
-                while (true) step();
-            }
-            catch (Exception)
-            {
             }
         }
     }

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
+using System.Text;
 using System.Windows.Forms;
 using Xunit;
 
@@ -60,16 +60,31 @@ namespace Firmware_Update_Tool.Tests
         {
             using (var ui = new Ui("Form2"))
             {
+                // The firmware at the path the window shows at start, without Browse.
+                Fw("image", 0x1A004000, Hex.Image(1000, 3));
+                File.Copy("image.fw", Application.StartupPath + "\\firmware.fw", true);
+                var shown = ui.Update(30000);
+                Assert.Equal("Update Failed", shown.Last());
+                File.Delete(Application.StartupPath + "\\firmware.fw");
                 ui.Update(5000);
                 File.WriteAllText("broken.fw", "not a zip");
                 ui.Browse("Browser_BTN_Click", "broken.fw");
                 ui.Update(5000);
-                Fw("image", 0x1A004000, Hex.Image(1000, 3));
-                ui.Browse("Browser_BTN_Click", "image.fw");
-                var shown = ui.Update(30000);
-                Assert.Equal("Update Failed", shown.Last());
-                Assert.Equal(new[] { "File doesn't exist!!", "Unzip File Error !!", "Recv_Command Error !!" }, ui.Messages);
+                Assert.Equal(new[] { "Recv_Command Error !!", "File doesn't exist!!", "Unzip File Error !!" }, ui.Messages);
                 Assert.True(ui["Update_BTN"].Enabled);
+            }
+        }
+
+        [Fact]
+        public void Update_fails_when_the_verify_sum_of_the_board_is_no_number()
+        {
+            using (var ui = new Ui("Form2"))
+            {
+                // The relay garbles the sum that closes each read-back; the data lines pass.
+                ui.StartRelayedBoard((sent, d) => sent.StartsWith("R ") && d.Length < 27 && Encoding.ASCII.GetString(d) != "0\r\n" ? Encoding.ASCII.GetBytes("sum?\r\n") : d);
+                Fw("image", 0x1A004000, Hex.Image(1000, 6));
+                ui.Browse("Browser_BTN_Click", "image.fw");
+                Assert.Equal("Update Failed", ui.Update(60000).Last());
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Firmware_Update_Tool.Tests
@@ -31,6 +32,29 @@ namespace Firmware_Update_Tool.Tests
                 {
                     Assert.True(ui.Get<System.ComponentModel.BackgroundWorker>("backgroundWorker1").IsBusy);
                 }
+            }
+        }
+
+        [Theory]
+        [InlineData("Form1")]
+        [InlineData("Form2")]
+        public void Start_without_a_usable_card_opens_with_an_empty_list(string window)
+        {
+            Ui.Lay(window);
+            // The key as the windows name it; the card is then no PCI or USB card.
+            string key = @"SYSTEM\\CurrentControlSet\\Control\\Network\\{4D36E972-E325-11CE-BFC1-08002BE10318}\\" + Card[0] + @"\Connection";
+            Action<string> pnp = id => { using (var k = Registry.LocalMachine.OpenSubKey(key, true)) k.SetValue("PnpInstanceID", id); };
+            pnp(@"ROOT\NET\0000");
+            try
+            {
+                using (var ui = new Ui(window))
+                {
+                    Assert.Empty(((ComboBox)ui["EthInterface_CB"]).Items);
+                }
+            }
+            finally
+            {
+                pnp(@"PCI\VEN_0000");
             }
         }
 
@@ -107,7 +131,7 @@ namespace Firmware_Update_Tool.Tests
                 {
                     Assert.True(ui[name].Visible, name);
                 }
-                Assert.Equal("", ui.Get<string>("UpdateFileName"));
+                Assert.Equal(Application.StartupPath + "\\firmware.fw", ui.Get<string>("UpdateFileName"));
             }
         }
 
@@ -123,7 +147,7 @@ namespace Firmware_Update_Tool.Tests
                 File.WriteAllText("seed.fw", "");
                 ui.Browse("Browser_BTN_Click", "seed.fw");
                 Assert.True(ui["Pack_BTN"].Visible && ui["Compress_BTN"].Visible);
-                Assert.Equal("", ui.Get<string>("UpdateFileName"));
+                Assert.Equal(Application.StartupPath + "\\firmware.fw", ui.Get<string>("UpdateFileName"));
             }
         }
 
