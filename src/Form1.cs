@@ -90,7 +90,7 @@ namespace Firmware_Update_Tool
             foreach (NetworkInterface adapter in adapters)
             {
                 string reg_key = "SYSTEM\\\\CurrentControlSet\\\\Control\\\\Network\\\\{4D36E972-E325-11CE-BFC1-08002BE10318}\\\\" + adapter.Id + "\\Connection";
-                Microsoft.Win32.RegistryKey connection_key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(reg_key, false);
+                RegistryKey connection_key = Registry.LocalMachine.OpenSubKey(reg_key, false);
 
                 if (connection_key != null)
                 {
@@ -101,8 +101,8 @@ namespace Firmware_Update_Tool
                     if (pnp_instance_id.Length > 3 &&
                         pnp_instance_id.Substring(0, 3) == "PCI")
                     {
-                        byte[] bytes = adapter.GetPhysicalAddress().GetAddressBytes();
-                        String str = adapter.Description.ToString();
+                        byte[] mac = adapter.GetPhysicalAddress().GetAddressBytes();
+                        String cardname = adapter.Description;
                         ConnectionName = adapter.Name;
 
                         for (int i = 0; i < adapter.GetIPProperties().UnicastAddresses.Count; i++)
@@ -115,13 +115,13 @@ namespace Firmware_Update_Tool
                                 // Skips link-local 169.254.x.x addresses.
                                 if (v4Bys[0] == 0xA9 && v4Bys[1] == 0xFE) continue;
                                 Array.Copy(v4Bys, EthCard[index].ipaddr, 4);
-                                Array.Copy(bytes, EthCard[index].macaddr, 6);
+                                Array.Copy(mac, EthCard[index].macaddr, 6);
                                 EthCard[index].ConnectionName = ConnectionName;
-                                EthCard[index].cardname = str;
+                                EthCard[index].cardname = cardname;
                                 EthCard[index].ipaddrStr = EthCard[index].ipaddr[0].ToString() + "." + EthCard[index].ipaddr[1].ToString() + "." + EthCard[index].ipaddr[2].ToString() + "." + EthCard[index].ipaddr[3].ToString();
                                 EthCard[index].macaddrStr = EthCard[index].macaddr[0].ToString("X2") + "-" + EthCard[index].macaddr[1].ToString("X2") + "-" + EthCard[index].macaddr[2].ToString("X2") + "-" + EthCard[index].macaddr[3].ToString("X2") + "-" + EthCard[index].macaddr[4].ToString("X2") + "-" + EthCard[index].macaddr[5].ToString("X2");
                                 index++;
-                                string itemStr = "[" + v4Bys[0].ToString() + "." + v4Bys[1].ToString() + "." + v4Bys[2].ToString() + "." + v4Bys[3].ToString() + "] [" + ConnectionName + "] [" + str + "]";
+                                string itemStr = "[" + v4Bys[0].ToString() + "." + v4Bys[1].ToString() + "." + v4Bys[2].ToString() + "." + v4Bys[3].ToString() + "] [" + ConnectionName + "] [" + cardname + "]";
                                 EthInterface_CB.Items.Add(itemStr);
                                 // The first Add with SelectedIndex = 0 fires SelectedIndexChanged,
                                 // which fills the first three octets from the first address.
@@ -193,7 +193,7 @@ namespace Firmware_Update_Tool
             {
                 if (Int32.Parse(IP1_TB.Text) < keyvalStart || Int32.Parse(IP1_TB.Text) > keyvalEnd)
                 {
-                    IP1_TB.Text = keyvalStart.ToString(); ;
+                    IP1_TB.Text = keyvalStart.ToString();
                     MessageBox.Show("Range: " + keyvalStart + "~" + keyvalEnd);
                 }
             }
@@ -219,7 +219,7 @@ namespace Firmware_Update_Tool
             {
                 if (Int32.Parse(IP2_TB.Text) < keyvalStart || Int32.Parse(IP2_TB.Text) > keyvalEnd)
                 {
-                    IP2_TB.Text = keyvalStart.ToString(); ;
+                    IP2_TB.Text = keyvalStart.ToString();
                     MessageBox.Show("Range: " + keyvalStart + "~" + keyvalEnd);
                 }
             }
@@ -245,7 +245,7 @@ namespace Firmware_Update_Tool
             {
                 if (Int32.Parse(IP3_TB.Text) < keyvalStart || Int32.Parse(IP3_TB.Text) > keyvalEnd)
                 {
-                    IP3_TB.Text = keyvalStart.ToString(); ;
+                    IP3_TB.Text = keyvalStart.ToString();
                     MessageBox.Show("Range: " + keyvalStart + "~" + keyvalEnd);
                 }
             }
@@ -271,7 +271,7 @@ namespace Firmware_Update_Tool
             {
                 if (Int32.Parse(IP4_TB.Text) < keyvalStart || Int32.Parse(IP4_TB.Text) > keyvalEnd)
                 {
-                    IP4_TB.Text = keyvalStart.ToString(); ;
+                    IP4_TB.Text = keyvalStart.ToString();
                     MessageBox.Show("Range: " + keyvalStart + "~" + keyvalEnd);
                 }
             }
@@ -451,7 +451,7 @@ namespace Firmware_Update_Tool
         /// </summary>
         private void Update_BTN_Click(object sender, EventArgs e)
         {
-            bool validIPaddr = true;
+            bool callOK = true;
             this.Cursor = Cursors.WaitCursor;
             globalRespStr = "";
             PBarValue = 0;
@@ -479,8 +479,8 @@ namespace Firmware_Update_Tool
                 {
                     if (ChangeNetworkConnectionStatus(false, EthCard[EthInterface_CB.SelectedIndex].ConnectionName))
                     {
-                        validIPaddr = ChangeNetworkConnectionStatus(true, EthCard[EthInterface_CB.SelectedIndex].ConnectionName);
-                        if (!validIPaddr)
+                        callOK = ChangeNetworkConnectionStatus(true, EthCard[EthInterface_CB.SelectedIndex].ConnectionName);
+                        if (!callOK)
                         {
                             ErrorHandle();
                             if (lang == 0)
@@ -517,8 +517,8 @@ namespace Firmware_Update_Tool
             // the next +1 starts from it.
             while (errcnt < maxerrcnt)
             {
-                validIPaddr = Add_IP_ToARPTable(1);
-                if (validIPaddr) break;
+                callOK = Add_IP_ToARPTable(1);
+                if (callOK) break;
                 Del_ARPTable();
                 g_ip4 = (byte)(Convert.ToByte(IP4_TB.Text) + 1);
                 if (g_ip4 == g_EthCardip4) g_ip4++;
@@ -538,8 +538,8 @@ namespace Firmware_Update_Tool
                     MessageBox.Show("Add to ARP table Error !!", "Firmware Update", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 // Moves the field one address on for the next attempt; 255 wraps to 0.
-                byte t = (byte)(Convert.ToByte(IP4_TB.Text) + 1);
-                IP4_TB.Text = t.ToString();
+                byte ip4 = (byte)(Convert.ToByte(IP4_TB.Text) + 1);
+                IP4_TB.Text = ip4.ToString();
                 return;
             }
 
@@ -553,15 +553,15 @@ namespace Firmware_Update_Tool
             if (HEX_CKB.Checked)
             {
                 // In HEX mode the chosen file is copied as is to the name StartUpdateFW expects.
-                string fw_path = "C:\\fwtemp" + "\\" + "firmware.hex";
+                string fw_path = "C:\\fwtemp\\firmware.hex";
                 File.Copy(UpdateFileName, fw_path, true);
             }
             else
             {
                 // Type 2 unpacks the .fw into C:\fwtemp. It succeeds only if the tool prints
                 // "UnCompressOK".
-                validIPaddr = Call_Izari(2, UpdateFileName);
-                if(!validIPaddr)
+                callOK = Call_Izari(2, UpdateFileName);
+                if(!callOK)
                 {
                     ErrorHandle();
                     if (lang == 0)
@@ -689,7 +689,7 @@ namespace Firmware_Update_Tool
         /// </summary>
         private void Del_firmwareHex()
         {
-            string map_file = "C:\\fwtemp";
+            string folder = "C:\\fwtemp";
             /* 檢查程序是否還在執行，以便強制結束程序 */
             Process[] p = Process.GetProcesses();
             foreach (Process p1 in p)
@@ -711,11 +711,11 @@ namespace Firmware_Update_Tool
                     // The process ended while the list was walked, so it has no name to read.
                 }
             }
-            if (Directory.Exists(map_file))
+            if (Directory.Exists(folder))
             {
                 try
                 {
-                    Directory.Delete(map_file, true);
+                    Directory.Delete(folder, true);
                 }
                 catch (System.Exception)
                 {
@@ -814,9 +814,9 @@ namespace Firmware_Update_Tool
                 File.Delete("C:\\fwtemp\\iperr.txt");
             }
             /* 建立.bat檔，寫入ARP命令 */
-            string a = "C:\\fwtemp" + "\\" + "ip.bat";
-            FileStream fs10 = new FileStream(a, FileMode.Create);
-            StreamWriter sw = new StreamWriter(fs10);
+            string bat_path = "C:\\fwtemp\\ip.bat";
+            FileStream fs = new FileStream(bat_path, FileMode.Create);
+            StreamWriter sw = new StreamWriter(fs);
             sw.WriteLine("cls");
             sw.WriteLine("@echo on");
             // "arp -d" clears the whole table first. The entry is then bound to the selected
@@ -862,9 +862,9 @@ namespace Firmware_Update_Tool
         private void Del_ARPTable()
         {            
             /* 建立.bat檔，寫入ARP命令 */
-            string a = "C:\\fwtemp" + "\\" + "delarp.bat";
-            FileStream fs10 = new FileStream(a, FileMode.Create);
-            StreamWriter sw = new StreamWriter(fs10);
+            string bat_path = "C:\\fwtemp\\delarp.bat";
+            FileStream fs = new FileStream(bat_path, FileMode.Create);
+            StreamWriter sw = new StreamWriter(fs);
             sw.WriteLine("cls");
             sw.WriteLine("@echo on");
             sw.WriteLine("arp -d");
@@ -1168,7 +1168,7 @@ namespace Firmware_Update_Tool
         /// </summary>
         private bool ChangeNetworkConnectionStatus(bool enable, String networkConnectionName)
         {
-            using (System.Diagnostics.Process process = new System.Diagnostics.Process())
+            using (Process process = new Process())
             {
                 const string argumentFormat = @"interface set interface name=""{0}"" admin={1}";
 
