@@ -122,7 +122,7 @@ namespace Firmware_Update_Tool
                     (pnpInstanceID.Length > 3 && pnpInstanceID.Substring(0, 3) == "USB"))
                 {
                     byte[] tmpMac = NIC.GetPhysicalAddress().GetAddressBytes();
-                    string cardname = NIC.Description.ToString();
+                    string cardname = NIC.Description;
                     ConnectionName = NIC.Name;
 
                     foreach (IPAddressInformation addr in NIC.GetIPProperties().UnicastAddresses)
@@ -146,8 +146,8 @@ namespace Firmware_Update_Tool
                         EthCard[idx].macaddrStr = EthCard[idx].macaddr[0].ToString("X2") + "-" + EthCard[idx].macaddr[1].ToString("X2") + "-" + EthCard[idx].macaddr[2].ToString("X2") + "-" + EthCard[idx].macaddr[3].ToString("X2") + "-" + EthCard[idx].macaddr[4].ToString("X2") + "-" + EthCard[idx].macaddr[5].ToString("X2");
 
                         idx++;
-                        String ittem = "[" + ipbuf[0].ToString() + "." + ipbuf[1].ToString() + "." + ipbuf[2].ToString() + "." + ipbuf[3].ToString() + "] [" + ConnectionName + "] [" + cardname + "]";
-                        EthInterface_CB.Items.Add(ittem);
+                        String item = "[" + ipbuf[0].ToString() + "." + ipbuf[1].ToString() + "." + ipbuf[2].ToString() + "." + ipbuf[3].ToString() + "] [" + ConnectionName + "] [" + cardname + "]";
+                        EthInterface_CB.Items.Add(item);
                         // Setting SelectedIndex triggers EthInterface_CB_SelectedIndexChanged,
                         // which fills the IP fields from entry 0.
                         EthInterface_CB.SelectedIndex = 0;
@@ -547,8 +547,7 @@ namespace Firmware_Update_Tool
             // image there.
             if (HEX_CKB.Checked)
             {
-                String TempFile = "";
-                TempFile = Path.Combine(@"C:\fwtemp", "firmware.hex"); 
+                String TempFile = Path.Combine(@"C:\fwtemp", "firmware.hex");
                 File.Copy(UpdateFileName, TempFile, true);
                 CallOK = true;
             }
@@ -633,8 +632,7 @@ namespace Firmware_Update_Tool
                 {
                     MessageBox.Show("Add to ARP table Error !!", "Firmware Update", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
-                byte RealIP4 = 0;
-                RealIP4 = Convert.ToByte(IP4_TB.Text);
+                byte RealIP4 = Convert.ToByte(IP4_TB.Text);
                 ++RealIP4;
                 IP4_TB.Text = RealIP4.ToString();
                 return false;
@@ -651,13 +649,11 @@ namespace Firmware_Update_Tool
         {
             if (GetOS() == 1)//vista
             {
-                bool ret1 = false;
-                bool ret2 = false;
-                ret1 = ChangeNetworkConnectionStatus(false, EthCard[EthInterface_CB.SelectedIndex].ConnectionName);
-                if (ret1)
+                bool disabled = ChangeNetworkConnectionStatus(false, EthCard[EthInterface_CB.SelectedIndex].ConnectionName);
+                if (disabled)
                 {
-                    ret2 = ChangeNetworkConnectionStatus(true, EthCard[EthInterface_CB.SelectedIndex].ConnectionName);
-                    if (!ret2)
+                    bool enabled = ChangeNetworkConnectionStatus(true, EthCard[EthInterface_CB.SelectedIndex].ConnectionName);
+                    if (!enabled)
                     {
                         InitialHandle();
                         if (lang == 0)
@@ -775,10 +771,10 @@ namespace Firmware_Update_Tool
             // Walks back from the last record's address to the first line of the last chunk,
             // assuming contiguous 16-byte records. Example: last address 0x1120, (4375 − 4353) ×
             // 16 = 0x160, giving 0x0FC0.
-            hexfile.flash_addr_low = (ushort)(hexfile.format.addr - (((hexfile.totaldataline - hexfile.firstdataline) * 16)));
+            hexfile.flash_addr_low = (ushort)(hexfile.format.addr - ((hexfile.totaldataline - hexfile.firstdataline) * hexfile.perdatalen));
             // flash_addr is the target of the last chunk, where Download starts and then moves
             // down 1024 bytes per chunk.
-            hexfile.flash_addr = (UInt32)(((hexfile.flash_addr_high << 16) & 0xffff0000) | (((int)hexfile.flash_addr_low) & 0xffff));
+            hexfile.flash_addr = (UInt32)(((hexfile.flash_addr_high << 16) & 0xffff0000) | (hexfile.flash_addr_low & 0xffff));
 
             // The bank is picked from flash_addr. If it falls outside both ranges, blocks stays 0,
             // so Erase sends nothing, and BANK_SEL keeps its previous value.
@@ -1479,8 +1475,8 @@ namespace Firmware_Update_Tool
             int datalen = 0;
             int previnx = line;
             int inx = line - 1;
-            uint tmpdata = 0;
-            datasum_1 = datasum_2 = tmpdata = 0;
+            uint sum = 0;
+            datasum_1 = datasum_2 = sum = 0;
             while (datalen < 1024)
             {
                 for (int i = 0; i < lines[inx].Length / 2; i++)
@@ -1508,32 +1504,32 @@ namespace Firmware_Update_Tool
             {
                 if (i == 11)
                 {
-                    tmpdata += uuencode(inputdata, (i * 45), ref outbuf, (i * 63), 17);
-                    datasum_1 = tmpdata;
+                    sum += uuencode(inputdata, (i * 45), ref outbuf, (i * 63), 17);
+                    datasum_1 = sum;
                 }
                 else
                 {
-                    tmpdata += uuencode(inputdata, (i * 45), ref outbuf, (i * 63), 45);
+                    sum += uuencode(inputdata, (i * 45), ref outbuf, (i * 63), 45);
                 }
             }
 
-            tmpdata = 0;
+            sum = 0;
             for (int i = 0; i < 12; i++)
             {
                 if (i == 11)
                 {
-                    tmpdata += uuencode(inputdata, 512 + (i * 45), ref outbuf, 720 + (i * 63), 17);
-                    datasum_2 = tmpdata;
+                    sum += uuencode(inputdata, 512 + (i * 45), ref outbuf, 720 + (i * 63), 17);
+                    datasum_2 = sum;
                 }
                 else
                 {
-                    tmpdata += uuencode(inputdata, 512 + (i * 45), ref outbuf, 720 + (i * 63), 45);
+                    sum += uuencode(inputdata, 512 + (i * 45), ref outbuf, 720 + (i * 63), 45);
                 }
             }
             // This steps back 64 data lines (64 × 16 = 1024 bytes), so the next call encodes the
             // chunk before this one. Chunks therefore go out from the end of the image towards its
             // start.
-            line = previnx - 64;
+            line = previnx - hexfile.perflashwriteline;
         }
 
         /// <summary>
@@ -1546,19 +1542,19 @@ namespace Firmware_Update_Tool
             bool ret = true;
             int i = 0;
             byte[] tmpoutdata = new byte[512];
-            uint tmpdata1 = 0;
+            uint sum = 0;
             for (i = 0; i < 12; i++)
             {
                 if (i == 11)
                 {
-                    tmpdata1 += uudecode(inbuf, (i * 63), ref tmpoutdata, (i * 17));
+                    sum += uudecode(inbuf, (i * 63), ref tmpoutdata, (i * 17));
                 }
                 else
                 {
-                    tmpdata1 += uudecode(inbuf, (i * 63), ref tmpoutdata, (i * 45));
+                    sum += uudecode(inbuf, (i * 63), ref tmpoutdata, (i * 45));
                 }
             }
-            if (datasum_1 != tmpdata1)
+            if (datasum_1 != sum)
             {
                 ret = false;
             }
@@ -1608,8 +1604,7 @@ namespace Firmware_Update_Tool
                     // BANK_SEL is sent as the last argument.
                     for (blockcount = 0; blockcount < hexfile.blocks; blockcount++)
                     {
-                        UInt32 tmp1 = hexfile.baseblock + (UInt32)blockcount;
-                        String tmp11 = tmp1.ToString();
+                        String block = (hexfile.baseblock + (UInt32)blockcount).ToString();
 
                         JobRet = Send_Command("U 23130\r\n");
                         if (!JobRet)
@@ -1622,7 +1617,7 @@ namespace Firmware_Update_Tool
                             break;
                         }
                         Thread.Sleep(UDPTxDelay);
-                        JobRet = Send_Command("P " + tmp11 + " " + tmp11 + " " + BANK_SEL.ToString() + "\r\n");
+                        JobRet = Send_Command("P " + block + " " + block + " " + BANK_SEL.ToString() + "\r\n");
                         if (!JobRet)
                         {
                             break;
@@ -1633,7 +1628,7 @@ namespace Firmware_Update_Tool
                             break;
                         }
                         Thread.Sleep(UDPTxDelay);
-                        JobRet = Send_Command("E " + tmp11 + " " + tmp11 + " " + BANK_SEL.ToString() + "\r\n");
+                        JobRet = Send_Command("E " + block + " " + block + " " + BANK_SEL.ToString() + "\r\n");
                         if (!JobRet)
                         {
                             break;
@@ -1780,10 +1775,9 @@ namespace Firmware_Update_Tool
                         }
                         Thread.Sleep(UDPTxDelay);
 
-                        String Command = "";
                         // The length of 1024 spans both 512-byte halves staged from 268436224
                         // above, and srcaddr is this chunk's flash address.
-                        Command = "C " + srcaddr.ToString() + " 268436224 1024\r\n";
+                        String Command = "C " + srcaddr.ToString() + " 268436224 1024\r\n";
                         JobRet = Send_Command(Command);
                         if (!JobRet)
                         {
@@ -1801,7 +1795,7 @@ namespace Firmware_Update_Tool
                     break;
                 case (byte)UpdateSteps.Verify:
                     uint datasum3 = 0;
-                    UInt32 srcaddr1 = hexfile.base_flash_addr;
+                    UInt32 readaddr = hexfile.base_flash_addr;
                     byte[] indatabuf = new byte[1440];
                     byte[] tmpindatabuf = new byte[63];
                     int outputlength = 0;
@@ -1810,9 +1804,8 @@ namespace Firmware_Update_Tool
                     for (blockcount = 0; blockcount < (hexfile.writecount * 2); blockcount++)
                     {
                         Thread.Sleep(UDPTxDelay);
-                        String Command1 = "";
-                        Command1 = "R " + srcaddr1.ToString() + " 512\r\n";
-                        JobRet = Send_Command(Command1);
+                        String Command = "R " + readaddr.ToString() + " 512\r\n";
+                        JobRet = Send_Command(Command);
                         if (!JobRet)
                         {
                             return;
@@ -1873,7 +1866,7 @@ namespace Firmware_Update_Tool
                         {
                             return;
                         }
-                        srcaddr1 = srcaddr1 + 512;
+                        readaddr = readaddr + 512;
                         PBarValue++;
                     }
                     break;
