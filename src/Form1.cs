@@ -691,19 +691,19 @@ namespace Firmware_Update_Tool
         {
             string folder = "C:\\fwtemp";
             /* 檢查程序是否還在執行，以便強制結束程序 */
-            Process[] p = Process.GetProcesses();
-            foreach (Process p1 in p)
+            Process[] processes = Process.GetProcesses();
+            foreach (Process proc in processes)
             {
                 try
                 {
                     if (
-                        p1.ProcessName.Equals("FM",
+                        proc.ProcessName.Equals("FM",
                         StringComparison.InvariantCultureIgnoreCase)
                         )
                     {
-                        p1.WaitForExit(1000);
-                        p1.CloseMainWindow();
-                        p1.Kill();
+                        proc.WaitForExit(1000);
+                        proc.CloseMainWindow();
+                        proc.Kill();
                     }
                 }
                 catch (InvalidOperationException)
@@ -724,11 +724,11 @@ namespace Firmware_Update_Tool
                     string[] files = { "C:\\fwtemp\\firmware.hex", "C:\\fwtemp\\irazl.exe", 
                                          "C:\\fwtemp\\FM.EXE", "C:\\fwtemp\\FlashMagicARMCortexEthernet.dll",
                                          "C:\\fwtemp\\iperr.txt", "C:\\fwtemp\\ip.bat"};
-                    foreach (string ss in files)
+                    foreach (string file in files)
                     {
-                        if (File.Exists(ss))
+                        if (File.Exists(file))
                         {
-                            File.Delete(ss);
+                            File.Delete(file);
                         }
                     }
                 }

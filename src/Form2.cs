@@ -827,7 +827,7 @@ namespace Firmware_Update_Tool
 
             string outPut = "";
 
-            System.Diagnostics.Process process = new System.Diagnostics.Process();
+            Process process = new Process();
             process.StartInfo.FileName = irazl_path;
             process.StartInfo.Arguments = type.ToString() + " \"" + filename + "\"";
             process.StartInfo.UseShellExecute = false;
@@ -932,7 +932,7 @@ namespace Firmware_Update_Tool
                 return false;
             }
 
-            System.Diagnostics.Process process = new System.Diagnostics.Process();
+            Process process = new Process();
             process.StartInfo.FileName = "cmd.exe";
             process.StartInfo.Arguments = "/c ping -n 2 -w 1000 " + destip;
             process.StartInfo.UseShellExecute = false;
@@ -986,7 +986,7 @@ namespace Firmware_Update_Tool
 
             bool ret = true;
 
-            System.Diagnostics.Process process = new System.Diagnostics.Process();
+            Process process = new Process();
             process.StartInfo.FileName = @"C:\Windows\System32\cmd.exe";
             // The script is run through ip.bat-shortcut.lnk, which UnPack_BTN_Click extracts from
             // Data.bin.
@@ -1022,7 +1022,7 @@ namespace Firmware_Update_Tool
             sw.WriteLine("netsh interface ip delete arpcache");
             sw.Close();
 
-            System.Diagnostics.Process process = new System.Diagnostics.Process();
+            Process process = new Process();
             process.StartInfo.FileName = bat_path;
             process.StartInfo.UseShellExecute = false;
             process.StartInfo.RedirectStandardInput = true;
